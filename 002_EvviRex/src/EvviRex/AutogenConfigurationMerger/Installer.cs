@@ -38,7 +38,7 @@ namespace EvviRex.AutogenConfigurationMerger
 
             // A missing folder or unknown simulator needs the user; a silent run cannot ask, so it
             // exits with code 1 instead.
-            if (FSVersion == FSVersion.Unknown || InstallFolder == null)
+            if (FSVersion == FSVersion.unknown || InstallFolder == null)
             {
                 if (RunSilent)
                 {

@@ -44,7 +44,7 @@ namespace FlightToolkit.SimProp
 
             // Enum properties must carry an EnumDef child, because Property uses its value list by
             // index.
-            if (this.Type.Type == Type.Enum)
+            if (this.Type.Type == FlightToolkit.SimProp.Type.Enum)
             {
                 XElement enumdef = def.Element("EnumDef");
                 this.EnumDef = new EnumDef(enumdef);

@@ -153,7 +153,7 @@ namespace FlightToolkit.SimProp
         {
             // Xml is the only text format, and every other Format value is passed on to the binary
             // writer.
-            if (format == Format.Xml)
+            if (format == Format.XML)
             {
                 XML.Write(this, outputStream);
             }
@@ -908,7 +908,7 @@ namespace FlightToolkit.SimProp
                         throw new System.IO.InvalidDataException("The format of the SimProp file does not appear to match the schema.  Make sure you are not trying to convert an old file.  A symbol with ID '" + idToObjectSizeTable.GetKeyByIndex(objectId).ToString() + "' was not found.");
 
                     // Check for end of set
-                    if (symDef.Type.Type == Type.Unknown)
+                    if (symDef.Type.Type == Type.None)
                     {
                         // In FlightBinary one trailing zero word remains after the marker, four
                         // bytes before the end, and it is consumed here.
