@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using EvviRex.FSUtils;
+using EvviRex.Utils;
+using Microsoft.Win32;
+using Xunit;
+
+public class FSUtilsTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "fsutils-" + Guid.NewGuid().ToString("N"));
+
+    const string ModelDefXml = @"<ModelInfo>
+  <Animation name='l_gear' guid='{11111111-2222-3333-4444-555555555555}' length='100' type='Sim' typeParam='AutoPlay' />
+  <PartInfo>
+    <Name>l_gear</Name>
+    <AnimLength>100</AnimLength>
+    <Animation><Parameter><Sim><Variable>GEAR ANIMATION POSITION:1</Variable><Units>percent</Units><Scale>0.5</Scale></Sim></Parameter></Animation>
+  </PartInfo>
+  <PartInfo>
+    <Name>vis_nav</Name>
+    <Visibility><Parameter><Code>(A:LIGHT NAV,bool)</Code></Parameter></Visibility>
+  </PartInfo>
+  <PartInfo>
+    <Name>mrec_gear</Name>
+    <MouseRect>
+      <Cursor>hand</Cursor>
+      <TooltipID>TOOLTIPTEXT_GEAR_HANDLE</TooltipID>
+      <EventID>KEY_GEAR_TOGGLE</EventID>
+    </MouseRect>
+  </PartInfo>
+</ModelInfo>";
+
+    public FSUtilsTests()
+    {
+        Directory.CreateDirectory(folder);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+
+    static MouseRect GearRect()
+    {
+        return new MouseRect { Cursor = MouseRectCursor.Hand, TooltipID = (int)MouseRectID.TOOLTIPTEXT_GEAR_HANDLE, EventID = (int)MouseRectID.KEY_GEAR_TOGGLE };
+    }
+
+    [Fact]
+    public void ModelDefListsFindsAddsUpdatesAndSaves()
+    {
+        ModelDef.Instance.FromString(ModelDefXml);
+        var modelDef = ModelDef.Instance;
+        Assert.Equal(new[] { "l_gear" }, modelDef.GetAnimationNames());
+        Assert.Equal(new[] { "vis_nav" }, modelDef.GetVisibilityNames());
+        Assert.Equal(new[] { "mrec_gear" }, modelDef.GetMouseRectNames());
+        Assert.Equal("l_gear", modelDef.FindAnimationSim("GEAR ANIMATION POSITION:1#percent#0.5"));
+        Assert.Null(modelDef.FindAnimationSim("GEAR ANIMATION POSITION:1#percent#2"));
+        Assert.Equal("vis_nav", modelDef.FindVisibilityCode("(A:LIGHT NAV,bool)"));
+        Assert.Equal("mrec_gear", modelDef.FindMouseRect(GearRect()));
+
+        var door = Guid.NewGuid();
+        string anim = modelDef.AddAnimationCode(door, 50, "Sim", "AutoPlay", "5#(L:Door, bool)");
+        Assert.Equal("custom_anim_Door_00", anim);
+        Assert.Equal(anim, modelDef.FindAnimationCode("x#5#(L:Door,  bool)"));
+        modelDef.UpdateAnimationCode(door, 60, "Sim", "AutoPlay", "(L:Hatch, bool)");
+        Assert.Equal(anim, modelDef.FindAnimationCode("(L:Hatch, bool)"));
+
+        string vis = modelDef.AddNewVisibilitySim("A:LIGHT STROBE#bool");
+        Assert.Equal(vis, modelDef.FindVisibilitySim("A:LIGHT STROBE#bool"));
+
+        var rect = new MouseRect { Cursor = MouseRectCursor.Grab, MouseFunction = MouseRectFunction.Language, Params = "(L:Door, bool) !" };
+        Assert.Equal("custom_rec_Door_00", modelDef.AddNewMouseRect(rect));
+        modelDef.FromString(modelDef.Text);
+        Assert.Equal("custom_rec_Door_00", ModelDef.Instance.FindMouseRect(rect));
+
+        string saved = Path.Combine(folder, "modeldef.xml");
+        ModelDef.Instance.Save(saved, new List<string> { anim });
+        string text = File.ReadAllText(saved);
+        Assert.Contains(anim, text);
+        Assert.DoesNotContain("vis_nav", text);
+        Assert.DoesNotContain("l_gear", text);
+    }
+
+    static void WriteBlock(BinaryWriter writer, int userType, string text)
+    {
+        writer.Write(4);
+        writer.Write(userType);
+        writer.Write(Encoding.ASCII.GetBytes(text.PadRight(36, '\0')));
+    }
+
+    [Fact]
+    public void MouseRectReadsARecordAndCompares()
+    {
+        var stream = new MemoryStream();
+        var writer = new BinaryWriter(stream);
+        foreach (int value in new[] { 0, (int)MouseRectID.TOOLTIPTEXT_GEAR_HANDLE, 0, 0, 0, (int)MouseRectCursor.Hand, 0, 0x20000000, (int)MouseRectID.KEY_GEAR_TOGGLE, (int)MouseRectFunction.Language, 0 })
+            writer.Write(value);
+        WriteBlock(writer, 1, "Gear");
+        WriteBlock(writer, 2, "(L:Gear, bool) !");
+        stream.Position = 0;
+
+        var read = new MouseRect();
+        read.Read(new BinaryReader(stream), false);
+
+        var expected = GearRect();
+        expected.MouseFunction = MouseRectFunction.Language;
+        expected.TooltipText = "Gear";
+        expected.Params = "(L:Gear,   bool) !";
+        Assert.True(read == expected);
+        expected.Params = "(L:Gear, bool)";
+        Assert.True(read != expected);
+    }
+
+    static byte[] Riff(string section)
+    {
+        var stream = new MemoryStream();
+        var writer = new BinaryWriter(stream);
+        writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+        writer.Write(34);
+        writer.Write(Encoding.ASCII.GetBytes("MDL9MDLH"));
+        writer.Write(4);
+        writer.Write(new byte[] { 1, 2, 3, 4 });
+        writer.Write(Encoding.ASCII.GetBytes("EXTE"));
+        writer.Write(10);
+        writer.Write(Encoding.ASCII.GetBytes(section));
+        writer.Write(2);
+        writer.Write(new byte[] { 9, 8 });
+        return stream.ToArray();
+    }
+
+    [Fact]
+    public void RiffReadsFindsAndWritesBack()
+    {
+        string input = Path.Combine(folder, "model.mdl"), output = Path.Combine(folder, "copy.mdl");
+        File.WriteAllBytes(input, Riff("TEXT"));
+        var riff = new RIFFObject();
+        riff.Read(input, RIFFFormatInfo.GetFS2004FormatInfo());
+        Assert.Equal(new byte[] { 9, 8 }, riff.FindChild("TEXT").Data);
+        riff.Write(output);
+        Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(output));
+
+        File.WriteAllBytes(input, Riff("XXXX"));
+        Assert.Throws<InvalidDataException>(() => new RIFFObject().Read(input, RIFFFormatInfo.GetFS2004FormatInfo()));
+    }
+
+    [Fact]
+    public void VariablesAreFoundByGuidNameAndOffset()
+    {
+        var info = FSVariablesInfo.Instance;
+        Assert.Equal("lever_landing_gear", info.GetFSXNameFromGuid(new Guid("1f1a3d1a-4c8b-4e5f-9d5a-2c6c8e0b7a11")));
+        Assert.Equal(new Guid("5c2b9e44-7a3f-4b61-8e0f-3b9d2a6c1e52"), info.GetGUIDFromName("light_nav"));
+        Assert.Equal("gear_lever", info.GetFS2004NameFromOffset("00000BE8"));
+        Assert.Equal(200.0, info.GetTimeFromName("lever_flaps"));
+        Assert.Equal(4294967295, info.GetMaxValueFromName("gear_lever"));
+        Assert.Equal(32767, info.GetMaxValueFromName("unknown"));
+    }
+
+    [Fact]
+    public void GuidsConvertBothWays()
+    {
+        const string dashed = "01234567-89ab-cdef-0123-456789abcdef", compact = "01234567cdef89ab67452301efcdab89";
+        Assert.Equal(compact, GUIDConverter.FSXtoFS2004("{" + dashed + "}"));
+        Assert.Equal(dashed, GUIDConverter.FS2004toFSX(compact));
+        Assert.Equal(new Guid(dashed), GUIDConverter.ParseGuid(compact));
+        Assert.Null(GUIDConverter.FSXtoFS2004("0123"));
+    }
+
+    [Fact]
+    public void CfgFilesGiveModelsAndTextureNames()
+    {
+        string modelCfg = Path.Combine(folder, "model.cfg"), terrainCfg = Path.Combine(folder, "terrain.cfg");
+        File.WriteAllText(modelCfg, "[models]\r\nnormal = Plane.MDL\r\ninterior=Plane_Interior\r\n");
+        File.WriteAllText(terrainCfg, "[Texture.001]\r\nName=Grass\r\nGuid={ABC}\r\n[Texture.002]\r\nName=Water\r\n[Other]\r\nName=x\r\nGuid={DEF}\r\n");
+        var model = new ModelCfg(modelCfg);
+        Assert.Equal("plane", model.GetNormalModel());
+        Assert.Equal("plane_interior", model.GetInteriorModel());
+        Assert.Equal(new Dictionary<string, string> { { "{abc}", "Grass" } }, new TerrainCfg(terrainCfg).GetGUIDNameDict());
+    }
+
+    [Fact]
+    public void SettingsAreDetectedFromTheRegistryAndKept()
+    {
+        string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+        Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(folder, "registry"));
+        try
+        {
+            string p3d = Directory.CreateDirectory(Path.Combine(folder, "p3d")).FullName;
+            string fsx = Directory.CreateDirectory(Path.Combine(folder, "fsx")).FullName;
+            Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\LockheedMartin\\Prepar3D v4", "SetupPath", p3d);
+            Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Microsoft Games\\Flight Simulator\\10.0", "SetupPath", "elsewhere");
+            new FSSetting { FSXPath = fsx, PreferredFSVersion = FSVersion.FSX }.AutoDetectSettings();
+
+            var settings = new FSSetting();
+            Assert.Equal(p3d, settings.P3Dv4Path);
+            Assert.Equal(fsx, settings.FSXPath);
+            Assert.Equal(FSVersion.FSX, settings.PreferredFSVersion);
+            Assert.Null(settings.P3Dv5Path);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        }
+    }
+
+    [Fact]
+    public void TempFolderIsMadeAndRemoved()
+    {
+        TempFolder.EnsureExists("work");
+        Assert.True(Directory.Exists(TempFolder.TempFolderPath("work")));
+        TempFolder.Remove();
+        Assert.False(Directory.Exists(TempFolder.TempFolderPath()));
+    }
+}
