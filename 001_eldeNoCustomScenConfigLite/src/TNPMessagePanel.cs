@@ -9,8 +9,8 @@ namespace _eldeNo_CustomScenConfigLite
     /// </summary>
     class TNPMessagePanel : Panel
     {
-        protected Label label;
-        protected Label close;
+        protected internal Label label;
+        protected internal Label close;
 
         public TNPMessagePanel()
         {
