@@ -14,6 +14,7 @@ public class MergerTests : IDisposable
     static readonly string output = AppDomain.CurrentDomain.BaseDirectory;
     readonly string root = Path.Combine(Path.GetTempPath(), "merger-" + Guid.NewGuid().ToString("N"));
     readonly string sim, home, commonData;
+    string simulatorData;
 
     public MergerTests()
     {
@@ -32,16 +33,16 @@ public class MergerTests : IDisposable
     public void Dispose()
     {
         Directory.Delete(root, true);
-        if (Directory.Exists(commonData))
-            Directory.Delete(commonData, true);
+        if (simulatorData != null)
+            Directory.Delete(simulatorData, true);
     }
 
     void Simulator(int version)
     {
         File.Copy(Path.Combine(output, "sim" + version, "prepar3d.exe"), Path.Combine(sim, "prepar3d.exe"));
-        string data = Directory.CreateDirectory(Path.Combine(commonData, "Prepar3D v" + version)).FullName;
-        File.Copy(Path.Combine(sim, "scenery.cfg"), Path.Combine(data, "scenery.cfg"));
-        File.WriteAllText(Path.Combine(data, "add-ons.cfg"), File.ReadAllText(Path.Combine(sim, "add-ons.cfg")).Replace("PATH=addon", "PATH=" + Path.Combine(sim, "addon")));
+        simulatorData = Directory.CreateDirectory(Path.Combine(commonData, "Prepar3D v" + version)).FullName;
+        File.Copy(Path.Combine(sim, "scenery.cfg"), Path.Combine(simulatorData, "scenery.cfg"), true);
+        File.WriteAllText(Path.Combine(simulatorData, "add-ons.cfg"), File.ReadAllText(Path.Combine(sim, "add-ons.cfg")).Replace("PATH=addon", "PATH=" + Path.Combine(sim, "addon")));
     }
 
     Process Start(string exe, string arguments)

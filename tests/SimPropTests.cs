@@ -94,6 +94,16 @@ public class SimPropTests : IDisposable
     }
 
     [Fact]
+    public void ExampleConvertsBothWays()
+    {
+        string xml = Path.Combine(folder, "sample.xml"), spb = Path.Combine(folder, "sample.spb"), back = Path.Combine(folder, "back.xml");
+        File.WriteAllText(xml, Sample);
+        SimPropConvert.Main(new[] { folder, xml, spb });
+        SimPropConvert.Main(new[] { folder, spb, back });
+        Assert.Equal(Load(Sample).ToString(), PropertySet.Load(symbols, back).ToString());
+    }
+
+    [Fact]
     public void FlightBinaryKeepsTheSet()
     {
         var set = Load(Sample);
