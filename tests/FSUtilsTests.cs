@@ -114,36 +114,33 @@ public class FSUtilsTests : IDisposable
         Assert.True(read != expected);
     }
 
-    static byte[] Riff(string section)
+    static byte[] Section(string name, params byte[][] data)
     {
-        var stream = new MemoryStream();
-        var writer = new BinaryWriter(stream);
-        writer.Write(Encoding.ASCII.GetBytes("RIFF"));
-        writer.Write(34);
-        writer.Write(Encoding.ASCII.GetBytes("MDL9MDLH"));
-        writer.Write(4);
-        writer.Write(new byte[] { 1, 2, 3, 4 });
-        writer.Write(Encoding.ASCII.GetBytes("EXTE"));
-        writer.Write(10);
-        writer.Write(Encoding.ASCII.GetBytes(section));
-        writer.Write(2);
-        writer.Write(new byte[] { 9, 8 });
-        return stream.ToArray();
+        byte[] body = data.SelectMany(x => x).ToArray();
+        return Encoding.ASCII.GetBytes(name).Concat(BitConverter.GetBytes(body.Length)).Concat(body).ToArray();
+    }
+
+    byte[] RoundTrip(byte[] model, Dictionary<string, RIFFSectionInfo> formatInfo, string find)
+    {
+        string input = Path.Combine(folder, "model.mdl"), output = Path.Combine(folder, "copy.mdl");
+        File.WriteAllBytes(input, model);
+        var riff = new RIFFObject();
+        riff.Read(input, formatInfo);
+        riff.Write(output);
+        Assert.Equal(model, File.ReadAllBytes(output));
+        return riff.FindChild(find).Data;
     }
 
     [Fact]
     public void RiffReadsFindsAndWritesBack()
     {
-        string input = Path.Combine(folder, "model.mdl"), output = Path.Combine(folder, "copy.mdl");
-        File.WriteAllBytes(input, Riff("TEXT"));
-        var riff = new RIFFObject();
-        riff.Read(input, RIFFFormatInfo.GetFS2004FormatInfo());
-        Assert.Equal(new byte[] { 9, 8 }, riff.FindChild("TEXT").Data);
-        riff.Write(output);
-        Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(output));
+        byte[] header = Encoding.ASCII.GetBytes("MDL9"), text = Section("TEXT", new byte[] { 9, 8 });
+        Assert.Equal(new byte[] { 9, 8 }, RoundTrip(Section("RIFF", header, Section("MDLH", new byte[4]), Section("EXTE", text)), RIFFFormatInfo.GetFS2004FormatInfo(), "TEXT"));
+        // A container with header bytes (ANIB: 8) ends where its length says.
+        Assert.Equal(new byte[] { 9, 8 }, RoundTrip(Section("RIFF", header, Section("ANIB", new byte[8], Section("XANH", new byte[4])), text), RIFFFormatInfo.GetFSXFormatInfo(), "TEXT"));
 
-        File.WriteAllBytes(input, Riff("XXXX"));
-        Assert.Throws<InvalidDataException>(() => new RIFFObject().Read(input, RIFFFormatInfo.GetFS2004FormatInfo()));
+        File.WriteAllBytes(Path.Combine(folder, "model.mdl"), Section("RIFF", header, Section("XXXX", new byte[2])));
+        Assert.Throws<InvalidDataException>(() => new RIFFObject().Read(Path.Combine(folder, "model.mdl"), RIFFFormatInfo.GetFS2004FormatInfo()));
     }
 
     [Fact]

@@ -85,14 +85,14 @@ namespace EvviRex.FSUtils
 
                 if (sectionInfo.HasChild)
                 {
-                    // Header bytes are taken first. The child's end offset is then computed from
-                    // the position after them.
+                    // Header bytes are taken first. The length counts them, as WriteToStream
+                    // writes it, so the child's end offset is computed from before them.
                     if (sectionInfo.DataLength > 0)
                     {
                         childSection.Data = riffReader.ReadBytes(sectionInfo.DataLength);
                     }
 
-                    open.Push(new KeyValuePair<RIFFSection, long>(childSection, Math.Min(riffReader.BaseStream.Position + length, streamLength)));
+                    open.Push(new KeyValuePair<RIFFSection, long>(childSection, Math.Min(riffReader.BaseStream.Position - sectionInfo.DataLength + length, streamLength)));
                 }
                 else
                 {
