@@ -107,11 +107,11 @@ namespace _eldeNo_CustomScenConfigLite
                 optionGroups.Add(tmpGroup);
             }
 
-            // Lite limit: beyond five groups, Count − 5 entries starting at index 4 are dropped,
-            // so five remain.
+            // Lite limit: beyond five groups, the entries from index 5 on are dropped, so the
+            // first five remain.
             if (optionGroups.Count > 5)
             {
-                optionGroups.RemoveRange(4, optionGroups.Count - 5);
+                optionGroups.RemoveRange(5, optionGroups.Count - 5);
                 errorPanel.setMessage("You can not define more than five OptionGroups in the LITE version of the Scenery Configurator.");
             }
 
