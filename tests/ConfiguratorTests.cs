@@ -99,7 +99,7 @@ public class ConfiguratorTests : IDisposable
         var scenery = new Scenery(XDocument.Load("scripts/scenery.xml"));
         Assert.Equal("Test Airfield", scenery.Name);
         var groups = scenery.panelLeft.Controls.OfType<TNPGroupBox>().ToList();
-        Assert.Equal(5, groups.Count);
+        Assert.Equal(new[] { "Buildings", "Group 1", "Group 2", "Group 3", "Group 4" }, groups.Select(x => x.Text));
         Assert.Contains("five OptionGroups", scenery.errorPanel.label.Text);
 
         var options = groups[0].Controls[0].Controls.OfType<TNPCheckBox>().ToList();
@@ -187,10 +187,13 @@ public class ConfiguratorTests : IDisposable
     public void RunningSimulatorDisablesTheWindow()
     {
         File.WriteAllText("scripts/scenery.xml", Script(1));
+        // The stand-in simulator, run by a copy of mono named as the simulator's process.
         string host = Path.Combine(folder, "prepar3d");
-        File.Copy("/bin/sleep", host);
+        File.Copy("/usr/bin/mono", host);
+        var start = new ProcessStartInfo(host, "\"" + Path.Combine(output, "sim4", "prepar3d.exe") + "\"") { UseShellExecute = false, WorkingDirectory = folder };
+        start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(folder, "registry");
         using (var main = new Main())
-        using (var simulator = Process.Start(new ProcessStartInfo(host, "60") { UseShellExecute = false, WorkingDirectory = folder }))
+        using (var simulator = Process.Start(start))
         {
             var tick = typeof(Main).GetMethod("timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
             tick.Invoke(main, new object[] { null, EventArgs.Empty });
