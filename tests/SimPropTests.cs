@@ -14,6 +14,8 @@ public class SimPropTests : IDisposable
     const string Base = @"<SymbolDef name='SimBase'>
   <PropertyDef id='{00000000-0000-0000-0000-000000000000}' name='Undefined' />
   <SetDef id='{A3F1C2D4-5B6E-4F70-8192-A3B4C5D6E7F8}' name='Document' policy='unrestricted' />
+  <PropertyDef id='{A3F1C2D4-5B6E-4F70-8192-A3B4C5D6E7F9}' name='Title' type='String' />
+  <SetDef id='{A3F1C2D4-5B6E-4F70-8192-A3B4C5D6E7FA}' name='Named' policy='inclusive'><property name='Title' /></SetDef>
 </SymbolDef>";
 
     const string Test = @"<SymbolDef name='Test'>
@@ -35,6 +37,7 @@ public class SimPropTests : IDisposable
   </SetDef>
   <SetDef id='{22222222-0000-0000-0000-000000000002}' name='Entries' policy='inclusive'><property name='Entry' /></SetDef>
   <SetDef id='{22222222-0000-0000-0000-000000000003}' name='Settings' cardinality='single' />
+  <SetDef id='{22222222-0000-0000-0000-000000000004}' name='NamedEntry' basedOn='Named'><property name='Name' /></SetDef>
 </SymbolDef>";
 
     const string Sample = @"<?xml version='1.0' encoding='utf-8'?>
@@ -138,6 +141,11 @@ public class SimPropTests : IDisposable
         Assert.Equal("Houses", document.GetChildProperty("Entries\\Entry\\Name").String);
         Assert.Throws<InvalidDataException>(() => entry.GetChildProperty("Name").Float);
         Assert.True(document.RemoveChildSet("Settings"));
+
+        // A set based on one of an included file takes the base's children and its own.
+        var named = PropertySet.Create(symbols, "Test.NamedEntry");
+        Assert.Equal("Name", named.CreateChildProperty("Name").Name);
+        Assert.Equal("Title", named.CreateChildProperty("Title").Name);
         Assert.True(entry.RemoveChildProperties("Tag"));
         Assert.Null(entry.GetChildProperty("Tag"));
     }

@@ -30,11 +30,12 @@ namespace FlightToolkit.SimProp
             if(basedOn != null)
             {
                 // A basedOn set must already be defined in the namespace. Its declared children
-                // are copied first, and this set's own entries are appended after them.
+                // are copied first, and this set's own entries are appended after them. The ids are
+                // resolved from the names in Validate, so only the names are copied.
                 PropertySetDef baseSet = namespaceDef.LookupSetDefByName(basedOn.Value);
                 if(baseSet != null)
                 {
-                    properties = new List<System.Guid>(baseSet.properties);
+                    properties = new List<System.Guid>();
                     propertyNames = new List<string>(baseSet.propertyNames);
                     propertyLocalizeOverrides = new List<Localize>(baseSet.propertyLocalizeOverrides);
                     propertyCardinalityOverrides = new List<Cardinality>(baseSet.propertyCardinalityOverrides);
