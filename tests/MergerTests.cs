@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using FlightToolkit.SimProp;
 using Xunit;
@@ -13,14 +12,13 @@ public class MergerTests : IDisposable
 {
     static readonly string output = AppDomain.CurrentDomain.BaseDirectory;
     readonly string root = Path.Combine(Path.GetTempPath(), "merger-" + Guid.NewGuid().ToString("N"));
-    readonly string sim, home, commonData;
+    readonly string sim, home;
     string simulatorData;
 
     public MergerTests()
     {
         sim = Path.Combine(root, "sim");
         home = Path.Combine(root, "home");
-        commonData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin");
         foreach (string file in Directory.GetFiles(Path.Combine(output, "SimulatorData"), "*", SearchOption.AllDirectories))
         {
             string target = sim + file.Substring(Path.Combine(output, "SimulatorData").Length);
@@ -40,7 +38,7 @@ public class MergerTests : IDisposable
     void Simulator(int version)
     {
         File.Copy(Path.Combine(output, "sim" + version, "prepar3d.exe"), Path.Combine(sim, "prepar3d.exe"));
-        simulatorData = Directory.CreateDirectory(Path.Combine(commonData, "Prepar3D v" + version)).FullName;
+        simulatorData = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin", "Prepar3D v" + version)).FullName;
         File.Copy(Path.Combine(sim, "scenery.cfg"), Path.Combine(simulatorData, "scenery.cfg"), true);
         File.WriteAllText(Path.Combine(simulatorData, "add-ons.cfg"), File.ReadAllText(Path.Combine(sim, "add-ons.cfg")).Replace("PATH=addon", "PATH=" + Path.Combine(sim, "addon")));
     }
