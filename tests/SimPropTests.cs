@@ -94,6 +94,20 @@ public class SimPropTests : IDisposable
         Assert.Equal(new[] { 1.5f, 2f, -3.25f }, entry.GetChildProperty("Height").Float);
         Assert.Equal(new[] { 0f, 90f, -90f }, entry.GetChildProperty("Orientation").Float);
         Assert.Equal(2, entry.GetChildProperties("Tag").Count());
+
+        // An angle of 180 degrees or more is written as its turn the other way.
+        entry.GetChildProperty("Orientation").Float[1] = 270f;
+        reloaded.Save(spb, Format.FSXBinary);
+        Assert.Equal(-90f, PropertySet.Load(symbols, spb).GetChildProperty("Test.Entries\\Entry\\Orientation").Float[1]);
+
+        // A prefixed name does not change the namespace of the unprefixed names after it.
+        var prefixed = Load(Sample.Replace("<Name>Houses</Name>", "<SimBase.Title>T</SimBase.Title> <Name>Houses</Name>"));
+        Assert.Equal("Houses", prefixed.GetChildProperty("Test.Entries\\Entry\\Name").String);
+        // Elements with no whitespace between them are all read.
+        Assert.Equal(2f, Load("<SimBase.Document><Test.Entries><Entry><Name>A</Name><Height>1,2,3</Height></Entry></Test.Entries></SimBase.Document>").GetChildProperty("Test.Entries\\Entry\\Height").Float[1]);
+
+        // An enum name that is not listed is saved as an empty value.
+        Assert.Contains("<Kind />", Load(Sample.Replace("<Kind>Tree</Kind>", "<Kind>Bush</Kind>")).ToString());
     }
 
     [Fact]
@@ -136,6 +150,8 @@ public class SimPropTests : IDisposable
         document.CreateChildSet("Test.Settings");
         Assert.Throws<InvalidOperationException>(() => document.CreateChildSet("Test.Settings"));
         Assert.Throws<InvalidOperationException>(() => document.GetChildSet("Entries").AddChildSet(PropertySet.Create(symbols, "Test.Settings")));
+        document.CreateChildProperty("Test.Name");
+        Assert.Throws<InvalidOperationException>(() => document.CreateChildProperty("Test.Name"));
 
         Assert.Equal(2, document.GetChildSets("Entries\\Entry").Count());
         Assert.Equal("Houses", document.GetChildProperty("Entries\\Entry\\Name").String);
@@ -146,6 +162,8 @@ public class SimPropTests : IDisposable
         var named = PropertySet.Create(symbols, "Test.NamedEntry");
         Assert.Equal("Name", named.CreateChildProperty("Name").Name);
         Assert.Equal("Title", named.CreateChildProperty("Title").Name);
+        Assert.Throws<InvalidOperationException>(() => entry.AddChildProperty(named.GetChildProperty("Name")));
+        Assert.Null(document.GetChildSet("Missing\\Entry"));
         Assert.True(entry.RemoveChildProperties("Tag"));
         Assert.Null(entry.GetChildProperty("Tag"));
     }
@@ -177,5 +195,12 @@ public class SimPropTests : IDisposable
         list = List("A1", "B1");
         list.Merge(List("C1", "B1"));
         Assert.Equal("A1,C1,B1", Ids(list));
+
+        // A changed first entry whose predecessor here has no id goes to the end.
+        list = PropertySet.Create(symbols, "Test.Entries");
+        list.CreateChildSet("Entry");
+        list.AddChildSet(List("A1").ChildSets.Single());
+        list.Merge(List("A2"));
+        Assert.Equal("2", list.ChildSets.Last().GetChildProperty("Name").String);
     }
 }

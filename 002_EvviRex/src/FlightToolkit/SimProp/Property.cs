@@ -283,8 +283,8 @@ namespace FlightToolkit.SimProp
                 case Type.Enum:
                     int value = ((int[])data)[0];
                     // The stored int is an index into EnumValues. ReadXML stores FindIndex, which
-                    // gives -1 for an unknown name.
-                    str = def.EnumDef.EnumValues[value];
+                    // gives -1 for an unknown name, and that is written as an empty value.
+                    str = def.EnumDef.EnumValues.ElementAtOrDefault(value) ?? string.Empty;
                     break;
                 case Type.Long:
                 case Type.Long2:
@@ -298,7 +298,7 @@ namespace FlightToolkit.SimProp
                     DateTime date = ((DateTime[])data)[0];
                     // The same custom pattern is parsed by ReadXML, so the two must change
                     // together.
-                    str = date.ToString(@"yyyy'-'MM'-'dd', 'HH':'mm':'ss':'fff");
+                    str = date.ToString(@"yyyy'-'MM'-'dd', 'HH':'mm':'ss':'fff", CultureInfo.InvariantCulture);
                     break;
                 case Type.Float:
                 case Type.Float2:
@@ -347,9 +347,10 @@ namespace FlightToolkit.SimProp
                 xr.MoveToElement();
             }
 
-            // An attribute-form property already has its text in Value. Element form consumes the
-            // whole element.
-            string str = xr.HasValue ? xr.Value : xr.ReadElementString();
+            // An attribute-form property already has its text in Value. Element form reads the
+            // text and stops on the end tag, so the set's next Read finds the next sibling even
+            // when no whitespace comes between them.
+            string str = xr.HasValue ? xr.Value : xr.ReadString();
 
             switch (def.Type.Type)
             {
@@ -497,11 +498,11 @@ namespace FlightToolkit.SimProp
                 case Type.PBH:
                     float[] f = Float;
                     // Angles become signed 32-bit fractions of a full turn, 360/2^32 degrees per
-                    // unit. For example, 90 degrees is written as 2^30. A fourth zero int pads the
-                    // record to 16 bytes.
-                    bw.Write((int)(f[0] / (360.0f / 0x100000000)));
-                    bw.Write((int)(f[1] / (360.0f / 0x100000000)));
-                    bw.Write((int)(f[2] / (360.0f / 0x100000000)));
+                    // unit. For example, 90 degrees is written as 2^30, and 270 wraps to -2^30
+                    // through the long. A fourth zero int pads the record to 16 bytes.
+                    bw.Write((int)(long)(f[0] / (360.0f / 0x100000000)));
+                    bw.Write((int)(long)(f[1] / (360.0f / 0x100000000)));
+                    bw.Write((int)(long)(f[2] / (360.0f / 0x100000000)));
                     bw.Write((int)0);
                     break;
                 default:

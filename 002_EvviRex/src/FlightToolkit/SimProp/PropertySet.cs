@@ -220,8 +220,7 @@ namespace FlightToolkit.SimProp
         public PropertySet GetChildSet(string name)
         {
             // "A\B\C" walks down through the first child set named A, then the first named B, and
-            // returns the first set named C. An intermediate segment with no match makes First
-            // throw.
+            // returns the first set named C, or null when any of them is missing.
             return GetChildSets(name.Split('\\'), 0).FirstOrDefault();
         }
 
@@ -388,10 +387,9 @@ namespace FlightToolkit.SimProp
 
                     if (symDef.Cardinality == Cardinality.Single)
                     {
-                        // The duplicate check compares against the definition's declared ids, not
-                        // the existing children. For an undeclared name it can only pass or throw
-                        // independently of what is already present.
-                        if (def.properties.Contains(symDef.Id))
+                        // An undeclared single property may be added once: the check looks at
+                        // the existing children.
+                        if (childProperties.FirstOrDefault(x => x.def.Id == symDef.Id) != null)
                             throw new System.InvalidOperationException("Property '" + name + "'already exists in set '" + Name + "'");
                     }
                 }
@@ -408,7 +406,7 @@ namespace FlightToolkit.SimProp
                     // Unknown does the symbol's own cardinality decide single-ness.
                     if (def.propertyCardinalityOverrides[index] == Cardinality.Single || (def.propertyCardinalityOverrides[index] == Cardinality.Unknown && symDef.Cardinality == Cardinality.Single))
                     {
-                        if (childProperties.FirstOrDefault(x => x.Name.Equals(names[nameIndex], System.StringComparison.OrdinalIgnoreCase)) != null)
+                        if (childProperties.FirstOrDefault(x => x.Name.Equals(name, System.StringComparison.OrdinalIgnoreCase)) != null)
                             throw new System.InvalidOperationException("Property '" + name + "'already exists in set '" + Name + "'");
                     }
                 }
@@ -567,8 +565,7 @@ namespace FlightToolkit.SimProp
 
             if (!IsPropertyMultipleCardinality(childProperty.def.namespaceDef, childProperty.Name))
             {
-                // The existing-name check scans childSets rather than childProperties.
-                if (childSets.FirstOrDefault(x => string.Equals(x.Name, childProperty.Name)) != null)
+                if (childProperties.FirstOrDefault(x => string.Equals(x.Name, childProperty.Name)) != null)
                     throw new InvalidOperationException(string.Format("PropertySet {0} already contains a value for {1}", this.Name, childProperty.Name));
             }
             childProperties.Add(childProperty);
@@ -626,7 +623,7 @@ namespace FlightToolkit.SimProp
                             idMoved = prevChildID != mergePrevID;
                         }
                         else if (mgrPreviousIndex > 0 && index == 0)
-                            strPrevID = GetIDProperty(childSets[mgrPreviousIndex - 1]);
+                            strPrevID = GetIDProperty(childSets[mgrPreviousIndex - 1]) ?? string.Empty;
 
                         if (valChanged || idMoved)
                         {
@@ -677,8 +674,9 @@ namespace FlightToolkit.SimProp
             {
                 return child;
             }
-            // An intermediate segment with no matching child set makes First throw, unlike
-            // GetChildProperties, which returns null.
+            // An intermediate segment with no matching child set gives no sets.
+            if (child.Count() == 0)
+                return Enumerable.Empty<PropertySet>();
             return child.First().GetChildSets(names, nameIndex + 1);
         }
 
@@ -777,19 +775,20 @@ namespace FlightToolkit.SimProp
             {
                 var nameParts = xr.LocalName.Split('.');
                 string name;
+                var nameNamespaceDef = namespaceDef;
 
                 if (nameParts.Length > 1)
                 {
-                    // A prefixed name switches namespaceDef for the rest of this element, so later
-                    // unprefixed names resolve in the last prefix seen.
-                    namespaceDef = symbols.GetNamespaceDef(nameParts[0]);
+                    // A prefix names the namespace of this name alone. Unprefixed names resolve in
+                    // the set's own namespace, as WriteXML writes them.
+                    nameNamespaceDef = symbols.GetNamespaceDef(nameParts[0]);
                     name = nameParts[1];
                 }
                 else
                     name = nameParts[0];
 
                 SymbolDef symDef;
-                symDef = namespaceDef.GetSymbolDef(name);
+                symDef = nameNamespaceDef.GetSymbolDef(name);
 
                 // this should always be a prop
                 if (symDef.Type.Type != FlightToolkit.SimProp.Type.PropertySet)
@@ -813,16 +812,17 @@ namespace FlightToolkit.SimProp
                         case XmlNodeType.Element:
                             var nameParts = xr.LocalName.Split('.');
                             string name;
+                            var nameNamespaceDef = namespaceDef;
 
                             if (nameParts.Length > 1)
                             {
-                                namespaceDef = symbols.GetNamespaceDef(nameParts[0]);
+                                nameNamespaceDef = symbols.GetNamespaceDef(nameParts[0]);
                                 name = nameParts[1];
                             }
                             else
                                 name = nameParts[0];
 
-                            var symDef = namespaceDef.GetSymbolDef(name);
+                            var symDef = nameNamespaceDef.GetSymbolDef(name);
 
                             if (symDef.Type.Type == FlightToolkit.SimProp.Type.PropertySet)
                             {

@@ -56,8 +56,8 @@ namespace FlightToolkit.SimProp
             // every entry adds one item to each.
             foreach (XElement prop in def.Descendants("property"))
             {
-                // properties is never filled in this loop, so entries added here leave it shorter
-                // than the parallel name list.
+                // properties is not filled here: NamespaceDef.Validate adds one id per name once
+                // every symbol of the file is loaded.
                 propertyNames.Add(prop.Attribute("name").Value);
 
                 Localize loc = Localize.Unknown;
