@@ -17,7 +17,7 @@ public class FSUtilsTests : IDisposable
   <PartInfo>
     <Name>l_gear</Name>
     <AnimLength>100</AnimLength>
-    <Animation><Parameter><Sim><Variable>GEAR ANIMATION POSITION:1</Variable><Units>percent</Units><Scale>0.5</Scale></Sim></Parameter></Animation>
+    <Animation><Parameter><Sim><Variable>GEAR ANIMATION POSITION:1</Variable><Units>percent</Units><Scale>0.5</Scale></Sim><Lag>5</Lag></Parameter></Animation>
   </PartInfo>
   <PartInfo>
     <Name>vis_nav</Name>
@@ -58,6 +58,7 @@ public class FSUtilsTests : IDisposable
         Assert.Equal(new[] { "mrec_gear" }, modelDef.GetMouseRectNames());
         Assert.Equal("l_gear", modelDef.FindAnimationSim("GEAR ANIMATION POSITION:1#percent#0.5"));
         Assert.Null(modelDef.FindAnimationSim("GEAR ANIMATION POSITION:1#percent#2"));
+        Assert.Null(modelDef.FindAnimationSim("GEAR ANIMATION POSITION:1#percent#0.5#0#3"));
         Assert.Equal("vis_nav", modelDef.FindVisibilityCode("(A:LIGHT NAV,bool)"));
         Assert.Equal("mrec_gear", modelDef.FindMouseRect(GearRect()));
 
@@ -70,11 +71,17 @@ public class FSUtilsTests : IDisposable
 
         string vis = modelDef.AddNewVisibilitySim("A:LIGHT STROBE#bool");
         Assert.Equal(vis, modelDef.FindVisibilitySim("A:LIGHT STROBE#bool"));
+        string gearDown = modelDef.GetVisibilityFromAnimation("l_gear", 2, 5, false);
 
-        var rect = new MouseRect { Cursor = MouseRectCursor.Grab, MouseFunction = MouseRectFunction.Language, Params = "(L:Door, bool) !" };
+        // A clone is edited apart from its original.
+        modelDef.Clone().AddAnimationDef(Guid.NewGuid(), 10, "Sim", "AutoPlay", "clone_only");
+        Assert.DoesNotContain("clone_only", modelDef.Text);
+
+        var rect = new MouseRect { Cursor = MouseRectCursor.Grab, HelpID = 4242, MouseFunction = MouseRectFunction.Language, Params = "(L:Door, bool) !" };
         Assert.Equal("custom_rec_Door_00", modelDef.AddNewMouseRect(rect));
         modelDef.FromString(modelDef.Text);
         Assert.Equal("custom_rec_Door_00", ModelDef.Instance.FindMouseRect(rect));
+        Assert.Equal(gearDown, ModelDef.Instance.FindVisibilityCode("GEAR ANIMATION POSITION:1 2 > GEAR ANIMATION POSITION:1 5 < &"));
 
         string saved = Path.Combine(folder, "modeldef.xml");
         ModelDef.Instance.Save(saved, new List<string> { anim });
@@ -110,8 +117,17 @@ public class FSUtilsTests : IDisposable
         expected.TooltipText = "Gear";
         expected.Params = "(L:Gear,   bool) !";
         Assert.True(read == expected);
+        Assert.Equal(expected.GetHashCode(), read.GetHashCode());
         expected.Params = "(L:Gear, bool)";
         Assert.True(read != expected);
+
+        // A block of a type that is not known stops the read.
+        stream.SetLength(0);
+        foreach (int value in new[] { 0, 0, 0, 0, 0, 0, 0, 0x20000000, 0, (int)MouseRectFunction.DragSteps, 0 })
+            writer.Write(value);
+        WriteBlock(writer, 5, "");
+        stream.Position = 0;
+        Assert.Throws<Exception>(() => new MouseRect().Read(new BinaryReader(stream), false));
     }
 
     static byte[] Section(string name, params byte[][] data)

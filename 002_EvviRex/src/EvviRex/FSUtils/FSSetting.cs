@@ -139,12 +139,12 @@ namespace EvviRex.FSUtils
         #region Properties
 
         /// <summary>
-        /// Editor attributes let the property grid offer a file picker for the path.
+        /// Editor attributes let the property grid offer a folder picker for the path.
         /// </summary>
         [Description("The folder where FS2004 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string FS2004Path
         {
             get { return m_settings.FS2004Path; }
@@ -160,7 +160,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where FSX is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string FSXPath
         {
             get { return m_settings.FSXPath; }
@@ -178,7 +178,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where FSX Steam Edition is installed"),
         Category("FS"),
         Browsable(false),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string FSXSEPath
         {
             get { return m_settings.FSXSEPath; }
@@ -192,7 +192,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where P3D v2 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string P3Dv2Path
         {
             get { return m_settings.P3Dv2Path; }
@@ -206,7 +206,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where P3D v3 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string P3Dv3Path
         {
             get { return m_settings.P3Dv3Path; }
@@ -220,7 +220,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where P3D v4 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string P3Dv4Path
         {
             get { return m_settings.P3Dv4Path; }
@@ -234,7 +234,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where P3D v5 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string P3Dv5Path
         {
             get { return m_settings.P3Dv5Path; }
@@ -248,7 +248,7 @@ namespace EvviRex.FSUtils
         [Description("The folder where P3D v1 is installed"),
         Category("FS"),
         Browsable(true),
-        Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        Editor(typeof(System.Windows.Forms.Design.FolderNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string P3DPath
         {
             get { return m_settings.P3DPath; }

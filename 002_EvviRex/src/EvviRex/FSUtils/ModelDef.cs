@@ -67,12 +67,13 @@ namespace EvviRex.FSUtils
         /// <summary>
         /// The parameterless constructor runs before the initializer. It loads the file from disk
         /// and builds the mouse-rect list from that file, and only then do the fields set here
-        /// replace the XML. The mouse-rect list and the animation and mouse-rect counters are not
-        /// carried over from this object.
+        /// replace the XML with a copy, rooted in that copy. The mouse-rect list and the animation
+        /// and mouse-rect counters are not carried over from this object.
         /// </summary>
         public ModelDef Clone()
         {
-            return new ModelDef() { modelDefXML = (XmlDocument)modelDefXML.Clone(), modelDefRoot = modelDefXML.DocumentElement, numCustomVisibility = numCustomVisibility };
+            XmlDocument cloneXML = (XmlDocument)modelDefXML.Clone();
+            return new ModelDef() { modelDefXML = cloneXML, modelDefRoot = cloneXML.DocumentElement, numCustomVisibility = numCustomVisibility };
         }
 
         /// <summary>
@@ -125,8 +126,8 @@ namespace EvviRex.FSUtils
         /// <summary>
         /// When mask is true the result is "lowVal var ||", for example 4 and "(L:X,number)" give
         /// "4 (L:X,number) ||". Otherwise var is tested against both bounds, for example
-        /// "(L:X,number) 2 &amp;gt; (L:X,number) 5 &amp;lt; &amp;amp;", with the entity text
-        /// written literally.
+        /// "(L:X,number) 2 &gt; (L:X,number) 5 &lt; &amp;"; the element text is escaped when the
+        /// document is written.
         /// </summary>
         public string ConstructVisibiliyConditionCode(string var, int lowVal, int upVal, bool mask)
         {
@@ -134,7 +135,7 @@ namespace EvviRex.FSUtils
             if (mask)
                 retval = string.Format("{0} {1} ||", lowVal, var);
             else
-                retval = string.Format("{0} {1} &gt; {0} {2} &lt; &amp;", var, lowVal, upVal);
+                retval = string.Format("{0} {1} > {0} {2} < &", var, lowVal, upVal);
             return retval;
         }
 
@@ -770,19 +771,19 @@ namespace EvviRex.FSUtils
 
             if (rect.TooltipID != 0)
             {
-                // Enum.GetName returns null for a number with no MouseRectID name, and
-                // AddChildNode then writes an empty element.
-                AddChildNode("TooltipID", Enum.GetName(typeof(MouseRectID), rect.TooltipID), mouseRectNode);
+                // A number with no MouseRectID name is written as the number, which ParseID reads
+                // back.
+                AddChildNode("TooltipID", Enum.GetName(typeof(MouseRectID), rect.TooltipID) ?? rect.TooltipID.ToString(), mouseRectNode);
             }
 
             if (rect.HelpID != 0)
             {
-                AddChildNode("HelpID", Enum.GetName(typeof(MouseRectID), rect.HelpID), mouseRectNode);
+                AddChildNode("HelpID", Enum.GetName(typeof(MouseRectID), rect.HelpID) ?? rect.HelpID.ToString(), mouseRectNode);
             }
 
             if (rect.EventID != 0)
             {
-                AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.EventID), mouseRectNode);
+                AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.EventID) ?? rect.EventID.ToString(), mouseRectNode);
             }
 
             if (rect.TooltipText != null)
@@ -826,7 +827,7 @@ namespace EvviRex.FSUtils
                 AddChildNode("MaxValue", rect.MaxValue.ToString(), dragging);
                 if (rect.CallbackEventID != 0)
                 {
-                    AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.CallbackEventID), dragging);
+                    AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.CallbackEventID) ?? rect.CallbackEventID.ToString(), dragging);
                 }
             }
             else if (rect.MouseFunction == MouseRectFunction.DragSteps)
@@ -846,11 +847,11 @@ namespace EvviRex.FSUtils
                 }
                 if (rect.IncEventID != 0)
                 {
-                    AddChildNode("EventIdInc", Enum.GetName(typeof(MouseRectID), rect.IncEventID), movement);
+                    AddChildNode("EventIdInc", Enum.GetName(typeof(MouseRectID), rect.IncEventID) ?? rect.IncEventID.ToString(), movement);
                 }
                 if (rect.DecEventID != 0)
                 {
-                    AddChildNode("EventIdDec", Enum.GetName(typeof(MouseRectID), rect.DecEventID), movement);
+                    AddChildNode("EventIdDec", Enum.GetName(typeof(MouseRectID), rect.DecEventID) ?? rect.DecEventID.ToString(), movement);
                 }
             }
             return newName;
@@ -953,8 +954,8 @@ namespace EvviRex.FSUtils
         public string FindAnimationSim(string condition)
         {
             // Condition must contain at least one '#' ("variable#units[#scale[#bias[#lag]]]"),
-            // otherwise cond[1] throws. A scale of 1 or a bias of 0 in the condition matches any
-            // stored value.
+            // otherwise cond[1] throws. A scale of 1, or a bias or lag of 0, in the condition
+            // matches any stored value.
             string[] cond = condition.Split(new char[] { '#' });
             string var = cond[0]; // var to match
             string unitVar = cond[1]; // unit to match
@@ -999,7 +1000,7 @@ namespace EvviRex.FSUtils
                         XmlNode lagsNode = copyNode.SelectSingleNode("Animation/Parameter/Lag");
                         if (lagsNode != null)
                         {
-                            lags = GetSubNodeTextDouble(lagsNode, "Lag");
+                            lags = Converter.ToDouble(lagsNode.InnerText);
                         }
                     }
                 }
@@ -1010,11 +1011,14 @@ namespace EvviRex.FSUtils
                     string unitVarSimNode = GetSubNodeText(simAnimNode, "Units");
                     double scaleSimNode = GetSubNodeTextDouble(simAnimNode, "Scale");
                     double biasSimNode = GetSubNodeTextDouble(simAnimNode, "Bias");
+                    // Lag sits beside Sim, under the Parameter.
+                    double lagSimNode = GetSubNodeTextDouble(aNode, "Animation/Parameter/Lag");
                     // if everything is the same return part name
                     if ((varSimNode == var || (varSimNode == null && (variable == var))) &&
                         (unitVarSimNode == unitVar || (unitVarSimNode == null && (units == unitVar))) &&
                         (scaleCond == 1 || scaleSimNode == scaleCond || (scaleSimNode == 0 && scale == scaleCond)) &&
-                        (biasCond == 0 || biasSimNode == biasCond || (biasSimNode == 0 && bias == biasCond) ))
+                        (biasCond == 0 || biasSimNode == biasCond || (biasSimNode == 0 && bias == biasCond) ) &&
+                        (lagCond == 0 || lagSimNode == lagCond || (lagSimNode == 0 && lags == lagCond)))
                     {
                         return aNode.SelectSingleNode("Name").InnerText;
                     }

@@ -131,7 +131,7 @@ namespace EvviRex.FSUtils
                 }
                 else
                 {
-                    Exception exception = new Exception("unknown usertype " + userType);
+                    throw new Exception("unknown usertype " + userType);
                 }
 
                 // At end of stream, the -1 values stop the loop instead of reading past the end.
@@ -235,16 +235,17 @@ namespace EvviRex.FSUtils
         {
             int hash = 0;
 
-            // These three fields are compared exactly by ==.
+            // These three fields are compared exactly by ==. The strings are hashed as
+            // StringCompare compares them, with whitespace runs collapsed and the ends trimmed.
             hash += this.MouseFlags.GetHashCode() + this.TooltipID.GetHashCode() + this.MouseFunction.GetHashCode(); // these are the comparations that will most likely return false
             if (this.Params != null)
             {
-                hash += this.Params.GetHashCode();
+                hash += System.Text.RegularExpressions.Regex.Replace(this.Params, @"\s+", " ").Trim().GetHashCode();
             }
 
             if (this.CallbackParams != null)
             {
-                hash += this.CallbackParams.GetHashCode();
+                hash += System.Text.RegularExpressions.Regex.Replace(this.CallbackParams, @"\s+", " ").Trim().GetHashCode();
             }
 
             return hash;
