@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using FlightToolkit.SimProp;
 using Xunit;
@@ -135,8 +136,10 @@ public class MergerTests : IDisposable
             register.WaitForExit();
         string exeXml = Path.Combine(Directory.CreateDirectory(Path.Combine(home, ".config", "Lockheed Martin", "Prepar3D v3")).FullName, "exe.xml");
 
-        Assert.Equal(0, Run("INSTALL SILENT P3DV3 INSTALL_FOLDER " + Path.Combine(root, "install")));
-        Assert.Equal(0, Run("INSTALL SILENT P3DV3 INSTALL_FOLDER " + Path.Combine(root, "install")));
-        Assert.Single(System.Xml.Linq.XDocument.Load(exeXml).Root.Elements("Launch.Addon"));
+        string install = Path.Combine(root, "installé");
+
+        Assert.Equal(0, Run("INSTALL SILENT P3DV3 INSTALL_FOLDER " + install));
+        Assert.Equal(0, Run("INSTALL SILENT P3DV3 INSTALL_FOLDER " + install));
+        Assert.Equal(install + "\\AutogenConfigurationMerger.exe", System.Xml.Linq.XDocument.Load(exeXml).Root.Elements("Launch.Addon").Single().Element("Path").Value);
     }
 }

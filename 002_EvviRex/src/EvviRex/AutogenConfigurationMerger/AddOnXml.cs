@@ -2,6 +2,7 @@ using EvviRex.FSUtils;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Xml;
 
 namespace EvviRex.AutogenConfigurationMerger
@@ -74,36 +75,37 @@ namespace EvviRex.AutogenConfigurationMerger
         /// </summary>
         private void ParseAddOnsCfg(string cfgPath)
         {
-            StreamReader reader = new StreamReader(cfgPath);
-
             string currentPath = string.Empty;
             bool currentActive = false;
 
-            while (!reader.EndOfStream)
+            using (StreamReader reader = new StreamReader(cfgPath))
             {
-                string line = reader.ReadLine().ToLower();
-                string[] pair = line.Split('=');
+                while (!reader.EndOfStream)
+                {
+                    string line = reader.ReadLine().ToLower();
+                    string[] pair = line.Split('=');
 
-                if (line.StartsWith("[package"))
-                {
-                    // This closes the previous section. On the first header the path is still
-                    // empty, so nothing is processed.
-                    ProcessCfgEntry(currentPath, currentActive);
+                    if (line.StartsWith("[package"))
+                    {
+                        // This closes the previous section. On the first header the path is still
+                        // empty, so nothing is processed.
+                        ProcessCfgEntry(currentPath, currentActive);
 
-                    currentPath = string.Empty;
-                    currentActive = false;
-                }
-                else if (line.StartsWith("path"))
-                {
-                    // Only the text between the first and second '=' is kept. A line with no '='
-                    // throws an IndexOutOfRangeException.
-                    currentPath = pair[1];
-                }
-                else if (line.StartsWith("active"))
-                {
-                    // Convert.ToBoolean accepts only "true" or "false", lowercased by now. Any
-                    // other value throws a FormatException and stops the whole parse.
-                    currentActive = Convert.ToBoolean(pair[1]);
+                        currentPath = string.Empty;
+                        currentActive = false;
+                    }
+                    else if (line.StartsWith("path"))
+                    {
+                        // Only the text between the first and second '=' is kept. A line with no '='
+                        // throws an IndexOutOfRangeException.
+                        currentPath = pair[1];
+                    }
+                    else if (line.StartsWith("active"))
+                    {
+                        // Convert.ToBoolean accepts only "true" or "false", lowercased by now. Any
+                        // other value throws a FormatException and stops the whole parse.
+                        currentActive = Convert.ToBoolean(pair[1]);
+                    }
                 }
             }
 
@@ -157,10 +159,10 @@ namespace EvviRex.AutogenConfigurationMerger
                         // ignore case.
                         string addonpath = node.SelectSingleNode("Path").InnerText.ToLower();
 
-                        if (addonpath.EndsWith("scenery"))
+                        if (Path.GetFileName(addonpath) == "scenery")
                         {
-                            // A path ending in "scenery" is moved up to its parent, so "x\scenery"
-                            // becomes "x".
+                            // A path whose last folder is "scenery" is moved up to its parent, so
+                            // "x\scenery" becomes "x".
                             addonpath = Path.GetDirectoryName(addonpath);
                         }
 
@@ -262,9 +264,9 @@ namespace EvviRex.AutogenConfigurationMerger
             writer.WriteLine("  <AddOn.Component>");
             writer.WriteLine("    <Name>AutogenConfigurationMerger</Name>");
             writer.WriteLine("    <Category>EXE</Category>");
-            // installFolder is written as it is. A null value gives a path that starts with a
+            // installFolder is escaped for XML. A null value gives a path that starts with a
             // backslash.
-            writer.WriteLine("    <Path>{0}\\AutogenConfigurationMerger.exe</Path>", installFolder);
+            writer.WriteLine("    <Path>{0}\\AutogenConfigurationMerger.exe</Path>", SecurityElement.Escape(installFolder));
             writer.WriteLine("  </AddOn.Component>");
             writer.WriteLine("</SimBase.Document>");
 

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Principal;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace EvviRex.AutogenConfigurationMerger
@@ -175,9 +176,9 @@ namespace EvviRex.AutogenConfigurationMerger
 
             foreach (string s in args)
             {
-                // Arguments are joined with single spaces and no quoting, so an INSTALL_FOLDER
-                // value that contains spaces is split into several arguments.
-                procInfo.Arguments = procInfo.Arguments + s + " ";
+                // Each argument is quoted, so an INSTALL_FOLDER value that contains spaces stays
+                // one argument. Backslashes before a quote or the closing quote are doubled.
+                procInfo.Arguments = procInfo.Arguments + "\"" + Regex.Replace(Regex.Replace(s, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\" ";
             }
 
             procInfo.FileName = Application.ExecutablePath;

@@ -1,6 +1,8 @@
 using EvviRex.FSUtils;
 using System;
 using System.IO;
+using System.Linq;
+using System.Security;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -61,8 +63,9 @@ namespace EvviRex.AutogenConfigurationMerger
         /// </summary>
         public void RemoveApplication()
         {
-            // look for our own entries
-            foreach (XmlNode node in xmlRoot.SelectNodes("Launch.Addon"))
+            // look for our own entries; the list is copied first, since removing a node ends a
+            // walk over the live selection
+            foreach (XmlNode node in xmlRoot.SelectNodes("Launch.Addon").Cast<XmlNode>().ToList())
             {
                 var name = node.SelectSingleNode("Name");
                 if (name != null && name.InnerText == "AutogenConfigurationMerger")
@@ -112,7 +115,7 @@ namespace EvviRex.AutogenConfigurationMerger
         {
             StreamWriter writer = new StreamWriter(path);
 
-            writer.WriteLine("<?xml version=\"1.0\" encoding=\"Windows-1252\"?>");
+            writer.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             writer.WriteLine("<SimBase.Document Type=\"Launch\" version=\"1,0\">");
             writer.WriteLine("  <Descr>Launch</Descr>");
             writer.WriteLine("  <Filename>EXE.xml</Filename>");
@@ -121,7 +124,7 @@ namespace EvviRex.AutogenConfigurationMerger
             writer.WriteLine("    <Name>AutogenConfigurationMerger</Name>");
             writer.WriteLine("    <Disabled>False</Disabled>");
             writer.WriteLine("    <ManualLoad>False</ManualLoad>");
-            writer.WriteLine("    <Path>{0}\\{1}</Path>", installFolder, Path.GetFileName(Application.ExecutablePath));
+            writer.WriteLine("    <Path>{0}\\{1}</Path>", SecurityElement.Escape(installFolder), Path.GetFileName(Application.ExecutablePath));
             writer.WriteLine("  </Launch.Addon>");
             writer.WriteLine("</SimBase.Document>");
 

@@ -190,17 +190,17 @@ namespace EvviRex.AutogenConfigurationMerger
                                // AutogenDescriptions also placed into AutogenDescriptions_Legacy
                                if (configFile == "AutogenDescriptions" && !containsLegacy)
                                {
+                                   // The legacy slot gets its own copy of the scenery's set, so
+                                   // later merges into one slot do not show up in the other.
+                                   var legacyItemSet = LoadPropertySet(autogenFolder, configFile);
                                    if (globalSets[i + 1] == null)
                                     {
-                                        // The same object may now back both AutogenDescriptions
-                                        // and its legacy slot, so later merges into one show up in
-                                        // the other.
-                                        globalSets[i + 1] = sceneryItemSet;
+                                        globalSets[i + 1] = legacyItemSet;
                                     }
 
                                       else
                                     {
-                                        MergeConfigurations(globalSets[i + 1], sceneryItemSet);
+                                        MergeConfigurations(globalSets[i + 1], legacyItemSet);
                                     }
                                     
                                 }

@@ -25,14 +25,15 @@ namespace EvviRex.AutogenConfigurationMerger
             
             // Lines before the first "[Area" header land in a throwaway item that is never added
             // to the list.
-            var reader = new StreamReader(cfgPath);
-
-            currentItem = new SceneryItem();
-
-            while (!reader.EndOfStream)
+            using (var reader = new StreamReader(cfgPath))
             {
-                var line = reader.ReadLine().Trim();
-                ParseLine(line);
+                currentItem = new SceneryItem();
+
+                while (!reader.EndOfStream)
+                {
+                    var line = reader.ReadLine().Trim();
+                    ParseLine(line);
+                }
             }
         }
 
