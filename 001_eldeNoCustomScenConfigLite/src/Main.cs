@@ -138,11 +138,11 @@ namespace _eldeNo_CustomScenConfigLite
             }
             else
             {
-                // Runs on the UI thread, so controls are changed directly. With no simulator
-                // running, the error panel is hidden on every tick, whatever message it shows.
-                if (errorPanel.Visible == true) errorPanel.Visible = false; 
+                // Runs on the UI thread, so controls are changed directly. The error panel is hidden
+                // only when the simulator message was shown, so a load error stays.
                 if(tabControl.Enabled == false)
                 {
+                    if (errorPanel.Visible == true) errorPanel.Visible = false;
                     menu.Enabled = true;
                     tabControl.Enabled = true;
                 }

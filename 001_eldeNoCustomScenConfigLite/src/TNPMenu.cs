@@ -91,7 +91,10 @@ namespace _eldeNo_CustomScenConfigLite
 
             infoBox.Height += imagesNo * (productName.Height + productName.Margin.Vertical);
 
-            infoBox.ShowDialog();            
+            using (infoBox)
+            {
+                infoBox.ShowDialog();
+            }
         }
 
 
