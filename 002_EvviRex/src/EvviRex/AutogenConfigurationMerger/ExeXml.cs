@@ -63,8 +63,8 @@ namespace EvviRex.AutogenConfigurationMerger
         /// </summary>
         public void RemoveApplication()
         {
-            // look for our own entries; the list is copied first, since removing a node ends a
-            // walk over the live selection
+            // look for our own entries; the selection is copied first, so removing a node cannot
+            // cut the walk over it short
             foreach (XmlNode node in xmlRoot.SelectNodes("Launch.Addon").Cast<XmlNode>().ToList())
             {
                 var name = node.SelectSingleNode("Name");
