@@ -557,49 +557,49 @@ namespace EvviRex.AutogenConfigurationMerger
                 if (version.FileMajorPart == 2)
                 {
                     // P3Dv2
-                    string exexml = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v2\\scenery.cfg";
+                    string sceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v2\\scenery.cfg";
                     fsVersion = FSVersion.Prepar3Dv2;
                     Logger.Instance.AddEntry("FSVersion: Prepar3D v2");
-                    Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                    return exexml;
+                    Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                    return sceneryCfg;
                 }
                 else if (version.FileMajorPart == 3)
                 {
                     // P3Dv3
-                    string exexml = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v3\\scenery.cfg";
+                    string sceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v3\\scenery.cfg";
                     fsVersion = FSVersion.Prepar3Dv3;
                     Logger.Instance.AddEntry("FSVersion: Prepar3D v3");
-                    Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                    return exexml;
+                    Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                    return sceneryCfg;
                 }
                 else if (version.FileMajorPart == 4)
                 {
                     // P3Dv4
-                    string exexml = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v4\\scenery.cfg";
+                    string sceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v4\\scenery.cfg";
                     fsVersion = FSVersion.Prepar3Dv4;
                     Logger.Instance.AddEntry("FSVersion: Prepar3D v4");
-                    Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                    return exexml;
+                    Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                    return sceneryCfg;
                 }
                 // This is a new if rather than an else-if, but the earlier branches all return, so
                 // the chain behaves the same.
                 if (version.FileMajorPart == 5)
                 {
                     // P3Dv5
-                    string exexml = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v5\\scenery.cfg";
+                    string sceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D v5\\scenery.cfg";
                     fsVersion = FSVersion.Prepar3Dv5;
                     Logger.Instance.AddEntry("FSVersion: Prepar3D v5");
-                    Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                    return exexml;
+                    Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                    return sceneryCfg;
                 }
                 else
                 {
                     // any other version is treated as Prepar3D v1
-                    string exexml = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D\\scenery.cfg";
+                    string sceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Lockheed Martin\\Prepar3D\\scenery.cfg";
                     fsVersion = FSVersion.Prepar3D;
                     Logger.Instance.AddEntry("FSVersion: Prepar3D");
-                    Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                    return exexml;
+                    Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                    return sceneryCfg;
                 }
             }
             else if (File.Exists(fsxExe))
@@ -612,13 +612,13 @@ namespace EvviRex.AutogenConfigurationMerger
                 {
                     fsVersion = FSVersion.FSX_SteamEdition;
                     Logger.Instance.AddEntry("FSVersion: FSX SE");
-                    string exexmlFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\FSX-SE";
+                    string sceneryCfgFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\FSX-SE";
 
-                    if (Directory.Exists(exexmlFolder))
+                    if (Directory.Exists(sceneryCfgFolder))
                     {
-                        string exexml = exexmlFolder + "\\scenery.cfg";
-                        Logger.Instance.AddEntry("Scenery.cfg: " + exexml);
-                        return exexml;
+                        string sceneryCfg = sceneryCfgFolder + "\\scenery.cfg";
+                        Logger.Instance.AddEntry("Scenery.cfg: " + sceneryCfg);
+                        return sceneryCfg;
                     }
                 }
                 else
@@ -627,9 +627,9 @@ namespace EvviRex.AutogenConfigurationMerger
                     Logger.Instance.AddEntry("FSVersion: FSX");
                 }
 
-                string exexml2 = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\FSX\\scenery.cfg";
-                Logger.Instance.AddEntry("Scenery.cfg: " + exexml2);
-                return exexml2;
+                string fsxSceneryCfg = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\FSX\\scenery.cfg";
+                Logger.Instance.AddEntry("Scenery.cfg: " + fsxSceneryCfg);
+                return fsxSceneryCfg;
             }
             else
             {

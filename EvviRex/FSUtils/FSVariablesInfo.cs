@@ -67,33 +67,33 @@ namespace EvviRex.FSUtils
             {
                 if (!line.StartsWith("#") && line.Length > 0)
                 {
-                    string[] line2 = line.Split(new char[] { '\t' });
+                    string[] fields = line.Split(new char[] { '\t' });
                     // Offsets are stored in the same trimmed, lower-case form that the offset
                     // lookups apply to their argument, so "00A4" and "a4" match.
-                    offsetList.Add(TrimOffset(line2[0]));
+                    offsetList.Add(TrimOffset(fields[0]));
 
                     // A "0" in the GUID column means the variable has no GUID and is stored as
                     // Guid.Empty to keep the lists aligned.
-                    if (line2[1] != "0")
+                    if (fields[1] != "0")
                     {
-                        guidList.Add(new Guid(line2[1]));
+                        guidList.Add(new Guid(fields[1]));
                     }
                     else
                     {
                         guidList.Add(Guid.Empty);
                     }
 
-                    nameListFS2004.Add(line2[2]);
-                    nameListFSX.Add(line2[3]);
-                    typeList.Add(line2[4]);
-                    defaultValueList.Add(Convert.ToInt32(line2[5]));
-                    timeList.Add(Convert.ToDouble(line2[6]));
-                    startAngleList.Add(Convert.ToDouble(line2[7]));
-                    endAngleList.Add(Convert.ToDouble(line2[8]));
+                    nameListFS2004.Add(fields[2]);
+                    nameListFSX.Add(fields[3]);
+                    typeList.Add(fields[4]);
+                    defaultValueList.Add(Convert.ToInt32(fields[5]));
+                    timeList.Add(Convert.ToDouble(fields[6]));
+                    startAngleList.Add(Convert.ToDouble(fields[7]));
+                    endAngleList.Add(Convert.ToDouble(fields[8]));
 
-                    if (line2.Length > 9)
+                    if (fields.Length > 9)
                     {
-                        descriptionList.Add(line2[9]);
+                        descriptionList.Add(fields[9]);
                     }
                     else
                     {

@@ -534,31 +534,31 @@ namespace FlightToolkit.SimProp
                 case Type.Long3:
                 case Type.Long4:
                 case Type.ULong:
-                    int[] i1 = (int[])data;
+                    int[] integers = (int[])data;
 
-                    for (int i = 0; i < i1.Length; i++)
-                        i1[i] = br.ReadInt32();
+                    for (int i = 0; i < integers.Length; i++)
+                        integers[i] = br.ReadInt32();
                     break;
                 case Type.Filetime:
                     // The low word is cast through uint so that a set top bit does not sign-extend
                     // into the high word.
-                    long i2 = (uint)br.ReadInt32();
-                    i2 |= ((long)br.ReadInt32()) << 32;
-                    Filetime = DateTime.FromFileTimeUtc(i2);
+                    long time = (uint)br.ReadInt32();
+                    time |= ((long)br.ReadInt32()) << 32;
+                    Filetime = DateTime.FromFileTimeUtc(time);
                     break;
                 case Type.Float:
                 case Type.Float2:
                 case Type.Float3:
                 case Type.Float4:
                 case Type.Matrix:
-                    float[] f1 = (float[])data;
-                    for (int i = 0; i < f1.Length; i++)
-                        f1[i] = br.ReadSingle();
+                    float[] floats = (float[])data;
+                    for (int i = 0; i < floats.Length; i++)
+                        floats[i] = br.ReadSingle();
                     break;
                 case Type.Double:
-                    double[] f3 = (double[])data;
-                    for (int i = 0; i < f3.Length; i++)
-                        f3[i] = br.ReadDouble();
+                    double[] doubles = (double[])data;
+                    for (int i = 0; i < doubles.Length; i++)
+                        doubles[i] = br.ReadDouble();
                     break;
                 case Type.Guid:
                     Guid = new Guid(br.ReadBytes(16));
@@ -583,10 +583,10 @@ namespace FlightToolkit.SimProp
                         long[] realraw = new long[3];
                         for (int i = 0; i < 3; i++)
                             realraw[i] = br.ReadInt64();
-                        double[] fl = (double[])data;
-                        fl[0] = (realraw[0] & unchecked((long)0xFFFFFFFFFFFF0000)) * 8.998425275576774e-06 / Math.Pow(2, 32);
-                        fl[1] = (realraw[1] & unchecked((long)0xFFFFFFFFFFFF0000)) * 8.381903171539307e-08 / Math.Pow(2, 32);
-                        fl[2] = ((realraw[2] & unchecked((long)0xFFFFFFFFFFFF0000)) / Math.Pow(2, 32));
+                        double[] pos = (double[])data;
+                        pos[0] = (realraw[0] & unchecked((long)0xFFFFFFFFFFFF0000)) * 8.998425275576774e-06 / Math.Pow(2, 32);
+                        pos[1] = (realraw[1] & unchecked((long)0xFFFFFFFFFFFF0000)) * 8.381903171539307e-08 / Math.Pow(2, 32);
+                        pos[2] = ((realraw[2] & unchecked((long)0xFFFFFFFFFFFF0000)) / Math.Pow(2, 32));
                     }
                     break;
                 case Type.PBH:
