@@ -11,7 +11,7 @@ namespace EvviRex.AutogenConfigurationMerger
         {
             // All work happens in the constructor; returning from it means success, hence the
             // fixed exit code 0.
-            AutogenConfigurationMerger configurationMerger = new AutogenConfigurationMerger(args);
+            new AutogenConfigurationMerger(args);
             System.Environment.Exit(0);
         }
     }

@@ -48,9 +48,9 @@ namespace EvviRex.FSUtils
             rectReader = reader;
 
             // The header is 11 ints, 44 bytes, and two of them are discarded.
-            int dummy = rectReader.ReadInt32();
+            rectReader.ReadInt32();
             TooltipID = rectReader.ReadInt32();
-            dummy = rectReader.ReadInt32();
+            rectReader.ReadInt32();
             TooltipIDMetric = rectReader.ReadInt32();
             TooltipIDEnglish = rectReader.ReadInt32();
             Cursor = (MouseRectCursor)rectReader.ReadInt32();

@@ -427,7 +427,7 @@ namespace FlightToolkit.SimProp
                 if (locid != Guid.Empty)
                     bw.Write(idToObjectSizeTable.IndexOfKey(locid));
                 else
-                    bw.Write((int)0);
+                    bw.Write(0);
             }
 
             switch (def.Type.Type)
@@ -450,10 +450,9 @@ namespace FlightToolkit.SimProp
                         bw.Write(n);
                     break;
                 case Type.Filetime:
-                    DateTime date = Filetime;
                     // The 64-bit UTC FILETIME is split into a low word and a high word, low word
                     // first. ReadBinaryData rebuilds it in the same order.
-                    long time = date.ToFileTimeUtc();
+                    long time = Filetime.ToFileTimeUtc();
                     bw.Write((UInt32)(time & 0xFFFFFFFF));
                     bw.Write((int)(time >> 32));
                     break;
@@ -463,11 +462,10 @@ namespace FlightToolkit.SimProp
                 case Type.Float4:
                 case Type.Matrix:
                     foreach (float r in Float)
-                        bw.Write((float)r);
+                        bw.Write(r);
                     break;
                 case Type.Double:
-                    double[] r1 = Double;
-                    bw.Write((double)r1[0]);
+                    bw.Write(Double[0]);
                     break;
                 case Type.Guid:
                     bw.Write(Guid.ToByteArray());
@@ -476,7 +474,7 @@ namespace FlightToolkit.SimProp
                     byte[] str = System.Text.Encoding.UTF8.GetBytes(String);
                     // The length counts the trailing zero byte. An empty string is written as
                     // length 1 followed by a single 0.
-                    bw.Write((int)(str.Length + 1));
+                    bw.Write(str.Length + 1);
                     bw.Write(str);
                     bw.Write((byte)0);
                     break;
@@ -486,14 +484,14 @@ namespace FlightToolkit.SimProp
                     // 8.998425275576774e-06 / 2^32 and the low 16 bits are cleared, so only the
                     // upper 48 bits carry the value. ReadBinaryData masks the same bits before
                     // scaling back.
-                    bw.Write((long)((long)(pos[0] / (8.998425275576774e-06 / Math.Pow(2, 32)))) & unchecked((long)0xFFFFFFFFFFFF0000));
+                    bw.Write((long)(pos[0] / (8.998425275576774e-06 / Math.Pow(2, 32))) & unchecked((long)0xFFFFFFFFFFFF0000));
                     // Longitude uses its own scale constant, 8.381903171539307e-08 / 2^32, with
                     // the same low-16-bit mask. Changing either constant here also requires
                     // changing the matching multiply in ReadBinaryData.
-                    bw.Write((long)((long)(pos[1] / (8.381903171539307e-08 / Math.Pow(2, 32)))) & unchecked((long)0xFFFFFFFFFFFF0000));
+                    bw.Write((long)(pos[1] / (8.381903171539307e-08 / Math.Pow(2, 32))) & unchecked((long)0xFFFFFFFFFFFF0000));
                     // Altitude is held in metres with 32 fractional bits. For example, 100.5 m
                     // becomes 100.5 * 2^32 before the mask is applied.
-                    bw.Write((long)((long)(pos[2] * Math.Pow(2, 32))) & unchecked((long)0xFFFFFFFFFFFF0000));
+                    bw.Write((long)(pos[2] * Math.Pow(2, 32)) & unchecked((long)0xFFFFFFFFFFFF0000));
                     break;
                 case Type.PBH:
                     float[] f = Float;
@@ -503,7 +501,7 @@ namespace FlightToolkit.SimProp
                     bw.Write((int)(long)(f[0] / (360.0f / 0x100000000)));
                     bw.Write((int)(long)(f[1] / (360.0f / 0x100000000)));
                     bw.Write((int)(long)(f[2] / (360.0f / 0x100000000)));
-                    bw.Write((int)0);
+                    bw.Write(0);
                     break;
                 default:
                     throw new InvalidDataException("UNEXPECTED TYPE FOR PROPERTY");

@@ -877,9 +877,9 @@ namespace FlightToolkit.SimProp
 
             // A zero index marks the end of the set, and FlightBinary adds one more zero word
             // after it. The reader relies on this to find the end.
-            bw2.Write((Int32)0);
+            bw2.Write(0);
             if (format == Format.FlightBinary)
-                bw2.Write((Int32)0);
+                bw2.Write(0);
 
             // The size written here counts the end marker too, so a reader can skip or bound the
             // whole body.
