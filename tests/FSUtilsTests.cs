@@ -103,7 +103,7 @@ public class FSUtilsTests : IDisposable
     {
         var stream = new MemoryStream();
         var writer = new BinaryWriter(stream);
-        foreach (int value in new[] { 0, (int)MouseRectID.TOOLTIPTEXT_GEAR_HANDLE, 0, 0, 0, (int)MouseRectCursor.Hand, 0, 0x20000000, (int)MouseRectID.KEY_GEAR_TOGGLE, (int)MouseRectFunction.Language, 0 })
+        foreach (int value in new[] { 0, (int)MouseRectID.TOOLTIPTEXT_GEAR_HANDLE, 0, 0, 0, (int)MouseRectCursor.Hand, 0, (int)MouseRectMouseFlags.LeftSingle, (int)MouseRectID.KEY_GEAR_TOGGLE, (int)MouseRectFunction.Language, 0 })
             writer.Write(value);
         WriteBlock(writer, 1, "Gear");
         WriteBlock(writer, 2, "(L:Gear, bool) !");
@@ -123,7 +123,7 @@ public class FSUtilsTests : IDisposable
 
         // A block of a type that is not known stops the read.
         stream.SetLength(0);
-        foreach (int value in new[] { 0, 0, 0, 0, 0, 0, 0, 0x20000000, 0, (int)MouseRectFunction.DragSteps, 0 })
+        foreach (int value in new[] { 0, 0, 0, 0, 0, 0, 0, (int)MouseRectMouseFlags.LeftSingle, 0, (int)MouseRectFunction.DragSteps, 0 })
             writer.Write(value);
         WriteBlock(writer, 5, "");
         stream.Position = 0;

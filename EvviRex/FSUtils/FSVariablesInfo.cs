@@ -211,7 +211,7 @@ namespace EvviRex.FSUtils
                 }
             }
                                 
-            return -32768;
+            return short.MinValue;
         }
 
         /// <summary>
@@ -228,14 +228,14 @@ namespace EvviRex.FSUtils
                 {
                     case "UINT16":
                     case "FLAGS16":
-                        return 65535;
+                        return ushort.MaxValue;
                     case "UINT32":
                     case "FLAGS32":
-                        return 4294967295;
+                        return uint.MaxValue;
                 }
             }
 
-            return 32767;
+            return short.MaxValue;
         }
 
         /// <summary>

@@ -734,7 +734,7 @@ namespace EvviRex.FSUtils
                 // Four listed combined values are never written by name. Every other enum value
                 // whose bits are all set in mouseFlags is joined with '+', in ascending value
                 // order.
-                if (flag != 0x20800000 && flag != 0x82000000 && flag != 0x41000000 && flag != 0x6000 && (mouseFlags & flag) == flag)
+                if (flag != 0x20800000 && flag != 0x82000000 && flag != 0x41000000 && flag != (uint)MouseRectMouseFlags.Wheel && (mouseFlags & flag) == flag)
                 {
                     if (result.Length > 0)
                     {
@@ -791,8 +791,8 @@ namespace EvviRex.FSUtils
                 AddChildNode("TooltipText", rect.TooltipText, mouseRectNode);
             }
 
-            // MouseFlags is written unless it equals exactly this one value.
-            if (rect.MouseFlags != 0x20000000)
+            // MouseFlags is written unless it is LeftSingle alone, the default.
+            if (rect.MouseFlags != (uint)MouseRectMouseFlags.LeftSingle)
             {
                 AddChildNode("MouseFlags", GetMouseFlagsString(rect.MouseFlags), mouseRectNode);
             }

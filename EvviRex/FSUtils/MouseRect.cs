@@ -40,7 +40,7 @@ namespace EvviRex.FSUtils
             // to another default one.
             ScaleX = 1;
             ScaleY = 1;
-            MouseFlags = 0x20000000;
+            MouseFlags = (uint)MouseRectMouseFlags.LeftSingle;
         }
 
         public void Read(BinaryReader reader, bool p3dv2)
