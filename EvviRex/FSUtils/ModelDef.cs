@@ -517,6 +517,15 @@ namespace EvviRex.FSUtils
             return intValue;
         }
 
+        /// <summary>
+        /// The MouseRectID name of an id, or the number where it has none; ParseID reads either
+        /// back.
+        /// </summary>
+        private static string FormatID(int value)
+        {
+            return Enum.GetName(typeof(MouseRectID), value) ?? value.ToString();
+        }
+
         private XmlNode FindNode(string nodeName)
         {
             XmlNodeList partInfos = modelDefRoot.SelectNodes("PartInfo");
@@ -771,19 +780,17 @@ namespace EvviRex.FSUtils
 
             if (rect.TooltipID != 0)
             {
-                // A number with no MouseRectID name is written as the number, which ParseID reads
-                // back.
-                AddChildNode("TooltipID", Enum.GetName(typeof(MouseRectID), rect.TooltipID) ?? rect.TooltipID.ToString(), mouseRectNode);
+                AddChildNode("TooltipID", FormatID(rect.TooltipID), mouseRectNode);
             }
 
             if (rect.HelpID != 0)
             {
-                AddChildNode("HelpID", Enum.GetName(typeof(MouseRectID), rect.HelpID) ?? rect.HelpID.ToString(), mouseRectNode);
+                AddChildNode("HelpID", FormatID(rect.HelpID), mouseRectNode);
             }
 
             if (rect.EventID != 0)
             {
-                AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.EventID) ?? rect.EventID.ToString(), mouseRectNode);
+                AddChildNode("EventID", FormatID(rect.EventID), mouseRectNode);
             }
 
             if (rect.TooltipText != null)
@@ -827,7 +834,7 @@ namespace EvviRex.FSUtils
                 AddChildNode("MaxValue", rect.MaxValue.ToString(), dragging);
                 if (rect.CallbackEventID != 0)
                 {
-                    AddChildNode("EventID", Enum.GetName(typeof(MouseRectID), rect.CallbackEventID) ?? rect.CallbackEventID.ToString(), dragging);
+                    AddChildNode("EventID", FormatID(rect.CallbackEventID), dragging);
                 }
             }
             else if (rect.MouseFunction == MouseRectFunction.DragSteps)
@@ -847,11 +854,11 @@ namespace EvviRex.FSUtils
                 }
                 if (rect.IncEventID != 0)
                 {
-                    AddChildNode("EventIdInc", Enum.GetName(typeof(MouseRectID), rect.IncEventID) ?? rect.IncEventID.ToString(), movement);
+                    AddChildNode("EventIdInc", FormatID(rect.IncEventID), movement);
                 }
                 if (rect.DecEventID != 0)
                 {
-                    AddChildNode("EventIdDec", Enum.GetName(typeof(MouseRectID), rect.DecEventID) ?? rect.DecEventID.ToString(), movement);
+                    AddChildNode("EventIdDec", FormatID(rect.DecEventID), movement);
                 }
             }
             return newName;
@@ -997,11 +1004,7 @@ namespace EvviRex.FSUtils
                             scale = GetSubNodeTextDouble(simNode, "Scale");
                             bias = GetSubNodeTextDouble(simNode, "Bias");
                         }
-                        XmlNode lagsNode = copyNode.SelectSingleNode("Animation/Parameter/Lag");
-                        if (lagsNode != null)
-                        {
-                            lags = Converter.ToDouble(lagsNode.InnerText);
-                        }
+                        lags = GetSubNodeTextDouble(copyNode, "Animation/Parameter/Lag");
                     }
                 }
                 XmlNode simAnimNode = aNode.SelectSingleNode("Animation/Parameter/Sim");

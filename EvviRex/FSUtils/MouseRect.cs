@@ -167,12 +167,20 @@ namespace EvviRex.FSUtils
             if (lhs == null || rhs == null)
                 return false;
 
-            // Whitespace runs collapse to one space and the ends are trimmed, so "a  b\n" equals "
-            // a b". A null value never equals an empty string.
-            string left = System.Text.RegularExpressions.Regex.Replace(lhs, @"\s+", " ").Trim();
-            string right = System.Text.RegularExpressions.Regex.Replace(rhs, @"\s+", " ").Trim();
+            // A null value never equals an empty string.
+            string left = CollapseWhitespace(lhs);
+            string right = CollapseWhitespace(rhs);
 
             return left == right;
+        }
+
+        /// <summary>
+        /// Whitespace runs collapse to one space and the ends are trimmed, so "a  b\n" and " a b"
+        /// both give "a b". Equality and the hash code both go through this.
+        /// </summary>
+        private static string CollapseWhitespace(string text)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text, @"\s+", " ").Trim();
         }
 
         public static bool operator ==(MouseRect lhs, MouseRect rhs)
@@ -236,16 +244,16 @@ namespace EvviRex.FSUtils
             int hash = 0;
 
             // These three fields are compared exactly by ==. The strings are hashed as
-            // StringCompare compares them, with whitespace runs collapsed and the ends trimmed.
+            // StringCompare compares them.
             hash += this.MouseFlags.GetHashCode() + this.TooltipID.GetHashCode() + this.MouseFunction.GetHashCode(); // these are the comparations that will most likely return false
             if (this.Params != null)
             {
-                hash += System.Text.RegularExpressions.Regex.Replace(this.Params, @"\s+", " ").Trim().GetHashCode();
+                hash += CollapseWhitespace(this.Params).GetHashCode();
             }
 
             if (this.CallbackParams != null)
             {
-                hash += System.Text.RegularExpressions.Regex.Replace(this.CallbackParams, @"\s+", " ").Trim().GetHashCode();
+                hash += CollapseWhitespace(this.CallbackParams).GetHashCode();
             }
 
             return hash;
